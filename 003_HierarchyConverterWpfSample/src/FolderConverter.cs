@@ -7,7 +7,7 @@ namespace HierarchyConverter.Wpf.Sample
     public FolderConverter()
     {
       // Id and ParentId are passed as the two int key selectors.
-      Initialize(f => f.Id, f => f.ParentId);
+      Initialize(f => f.Id, f => f.ParentId, 0, -1);
     }
   }
 }

@@ -3,9 +3,6 @@ using System.Linq.Expressions;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Ink;
-using System.Windows.Media.Animation;
 
 namespace HierarchyConverter {
 	/// <summary>

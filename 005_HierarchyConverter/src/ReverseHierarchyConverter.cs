@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Diagnostics;
 using System.Windows.Data;
-using System.Windows;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq.Expressions;
