@@ -24,7 +24,9 @@ namespace HierarchyConverter.Wpf.Sample
 
     private void treeView_Opened_1(object sender, RoutedEventArgs e)
     {
-
+      // The menu is built from the element that was right-clicked, so the folder under the mouse
+      // provides the commands.
+      ContextMenuBuilder.OpenContextMenu((UIElement)e.OriginalSource);
     }
   }
 }
