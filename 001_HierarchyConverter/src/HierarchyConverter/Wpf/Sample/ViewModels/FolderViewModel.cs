@@ -51,7 +51,7 @@ namespace HierarchyConverter.Wpf.Sample.ViewModels
         }
 
         /// <summary>
-        /// Builds ids 1..199, so list index i holds Id i+1. Ids 2..10 become roots (ParentId 0).
+        /// Builds ids 1..199, so list index i holds Id i+1. Ids 1..10 become roots (ParentId 0).
         /// Every later folder takes its parent from an earlier index, so a parent always has a
         /// smaller id. For example, index 10 picks one of ids 1..10.
         /// </summary>
@@ -68,7 +68,7 @@ namespace HierarchyConverter.Wpf.Sample.ViewModels
                 viewModels.Add(viewModel);
             }
 
-            for (int i = 1; i < 10; i++)
+            for (int i = 0; i < 10; i++)
             {
                 viewModels[i].ParentId = 0;
             }
