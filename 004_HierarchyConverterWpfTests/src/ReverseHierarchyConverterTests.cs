@@ -1,8 +1,11 @@
+using HierarchyConverter.Wpf.Sample;
+using HierarchyConverter.Wpf.Sample.ViewModels;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 
 namespace HierarchyConverter.Wpf.Tests
 {
@@ -54,6 +57,34 @@ namespace HierarchyConverter.Wpf.Tests
             Item(4).Id = 40;
             CollectionAssert.AreEqual(new[] { 8, 11, 12 }, Ids(Children(40)));
             Assert.IsTrue(children.All(m => m.ParentId == 40));
+
+            // A change without a name stands for all properties.
+            var folder = new RefreshedFolder();
+            var folders = new FolderConverter { ItemsSource = new[] { folder } };
+            folder.Refresh();
+            CollectionAssert.Contains(folders.RootItems.ToList(), folder);
+
+            // An item outlives the converter that tracked it.
+            var orphan = ItemOfADroppedConverter();
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            orphan.ParentId = 2;
+        }
+
+        private class RefreshedFolder : FolderViewModel
+        {
+            public void Refresh()
+            {
+                OnPropertyChanged(null);
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static MyViewModel ItemOfADroppedConverter()
+        {
+            var item = new MyViewModel { Id = 1 };
+            new ReverseHierarchyConverter<MyViewModel, int>(m => m.Id, m => m.ParentId, 0, -1).ItemsSource = new[] { item };
+            return item;
         }
 
         [TestMethod]
@@ -63,8 +94,15 @@ namespace HierarchyConverter.Wpf.Tests
             source.Add(item);
             CollectionAssert.AreEqual(new[] { 13 }, Ids(Children(3)));
 
-            source.Remove(Item(7));
+            var removed = Item(7);
+            source.Remove(removed);
             CollectionAssert.AreEqual(new[] { 8, 11, 12 }, Ids(Children(4)));
+            Assert.AreEqual(4, removed.ParentId);
+
+            var changed = new List<string>();
+            converter.PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
+            source.Clear();
+            CollectionAssert.AreEquivalent(new[] { "RootItems", "UnassignedItems" }, changed);
         }
 
         [TestMethod]

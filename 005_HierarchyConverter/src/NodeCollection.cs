@@ -73,7 +73,10 @@ namespace HierarchyConverter {
 
 
 		void OnItemPropertyChanged(object sender, PropertyChangedEventArgs e) {
-			BaseCollection.OnNodeCollectionItemChanged(this, (TItem)sender, e);
+			// Null once the base collection has been collected; the change then goes nowhere.
+			IHierarchyBaseCollection<TItem> baseCollection = BaseCollection;
+			if (baseCollection != null)
+				baseCollection.OnNodeCollectionItemChanged(this, (TItem)sender, e);
 		}
 
 		void StopTrackingItem(TItem item) {

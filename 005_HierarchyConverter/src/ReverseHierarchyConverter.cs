@@ -312,7 +312,7 @@ namespace HierarchyConverter
             // The item is removed with unassign suspended, so its new parent id is kept and it is
             // added to the collection for that id. This is skipped when the change was caused by
             // the id-change handling below.
-            if (propertyName.Equals(ParentIdPropertyName) && !idChangeInProgress)
+            if (string.Equals(propertyName, ParentIdPropertyName) && !idChangeInProgress)
             {
                 suspendUnassign = true;
                 try
@@ -326,7 +326,7 @@ namespace HierarchyConverter
                 EnsureNodeCollectionAndAdd(item, GetParentId(item));
             }
 
-            if (propertyName.Equals(IdPropertyName))
+            if (string.Equals(propertyName, IdPropertyName))
             {
                 NodeCollection<TItem> children;
                 if (childrenByItem.TryGetValue(item, out children))
@@ -566,19 +566,22 @@ namespace HierarchyConverter
 
         private void ClearAllCollections()
         {
-            // Only the root collection is cleared, with unassign suspended so items keep their
-            // parent id values, and then every collection is dropped.
+            // Every collection is cleared, with unassign suspended so items keep their parent id
+            // values and are no longer tracked, and then every collection is dropped.
             suspendUnassign = true;
             try
             {
-                NodeCollection<TItem> rootItems = EnsureNodeCollection(RootParentIdValue);
-                rootItems.Clear();
+                foreach (NodeCollection<TItem> children in childrenById.Values.ToList())
+                {
+                    children.Clear();
+                }
             }
             finally
             {
                 suspendUnassign = false;
             }
             childrenById.Clear();
+            childrenByItem.Clear();
         }
 
         private void OnItemsSourceAssigned(IEnumerable newValue)
@@ -621,17 +624,20 @@ namespace HierarchyConverter
             }
             else if (e.Action == NotifyCollectionChangedAction.Reset)
             {
-                // A reset rebuilds every collection from the current contents of the source.
+                // A reset rebuilds every collection from the current contents of the source, and
+                // bound views are told to read the new root and unassigned collections.
                 ClearAllCollections();
                 CreateAllCollections();
+                OnPropertyChanged("RootItems");
+                OnPropertyChanged("UnassignedItems");
             }
         }
 
         private void OnItemsChangedItemRemove(TItem item)
         {
             TId parentId = GetParentId(item);
-            // While the source list drives the change, AssignItem is suppressed for this item, so
-            // its parent id is not written back.
+            // While the source list drives the change, AssignItem and UnassignItem are suppressed
+            // for this item, so its parent id is not written back.
             suspendChangesOnItem = item;
             NodeCollection<TItem> children;
             if (childrenById.TryGetValue(parentId, out children))
@@ -663,7 +669,7 @@ namespace HierarchyConverter
 
         private void UnassignItem(TItem item)
         {
-            if (!suspendUnassign)
+            if (!suspendUnassign && !object.Equals(item, suspendChangesOnItem))
             {
                 setParentId(item, UnassignedParentIdValue);
             }
