@@ -12,9 +12,9 @@ namespace HierarchyConverter.Wpf.Sample
         {
             // Register an attached event
             BuildContextMenu = EventManager.RegisterRoutedEvent("BuildContextMenu", RoutingStrategy.Bubble, typeof(BuildContextMenuEventHandler), typeof(ContextMenuBuilder));
-            // Every Control gets this handler, so each element on the bubble path whose
-            // DataContext is a provider adds its commands.
-            EventManager.RegisterClassHandler(typeof(Control), ContextMenuBuilder.BuildContextMenu, new BuildContextMenuEventHandler(OnControlBuildContextMenu));
+            // Every Control gets this handler, also for handled events, so each element on the
+            // bubble path whose DataContext is a provider adds its commands.
+            EventManager.RegisterClassHandler(typeof(Control), ContextMenuBuilder.BuildContextMenu, new BuildContextMenuEventHandler(OnControlBuildContextMenu), true);
         }
         
         public static RoutedEvent BuildContextMenu;
@@ -32,8 +32,8 @@ namespace HierarchyConverter.Wpf.Sample
                     if (!e.CommandsAndParameters.ContainsKey(command))
                         e.CommandsAndParameters[command] = provider;
                 }
-                // Marks the event handled; class handlers registered with handledEventsToo false
-                // on parents would then be skipped.
+                // Marks the event handled; the class handler above still runs on parents, since
+                // it is registered with handledEventsToo.
                 e.Handled = true;
             }
         }

@@ -23,10 +23,9 @@ namespace HierarchyConverter.Wpf.Sample.ViewModels
 
     public bool CanExecute(object parameter)
     {
-      // With no predicate the command always reports it cannot execute, although Execute still
-      // runs the action.
+      // With no predicate the command can always execute.
       if (canExecuteCallback == null)
-        return false;
+        return true;
 
       // Storing the answer raises CanExecuteChanged whenever the predicate's result differs from
       // the previous query.

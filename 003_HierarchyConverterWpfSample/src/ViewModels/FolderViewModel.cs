@@ -19,19 +19,19 @@ namespace HierarchyConverter.Wpf.Sample.ViewModels
       var result = new ObservableCollection<FolderViewModel>();
       for (int i = 1; i < 100; i++)
       {
-        // Next(i) + 1 yields 1..i, so a parent Id never exceeds the folder's own Id; for i = 3 it
-        // is 1, 2 or 3.
+        // Next(i) yields 0..i-1, so a parent Id is always below the folder's own Id, and 0 makes
+        // a root; for i = 3 it is 0, 1 or 2.
         result.Add(new FolderViewModel()
         {
           Name = string.Format("Folder {0}", i),
           Id = i,
-          ParentId = generator.Next(i) + 1
+          ParentId = generator.Next(i)
         });
       }
 
-      // Up to nine folders become roots with ParentId 0, since random picks may repeat.
+      // Up to nine more folders become roots with ParentId 0, since random picks may repeat.
       for (int i = 1; i < 10; i++)
-        result[generator.Next(100)].ParentId = 0;
+        result[generator.Next(result.Count)].ParentId = 0;
 
       return result;
     }
