@@ -133,9 +133,8 @@ namespace HierarchyConverter
             get { return undefinedId; }
             set
             {
-                // For a reference TId, this call throws while undefinedId is still null, because
-                // Equals is called on the current value.
-                if (undefinedId.Equals(value))
+                // The static Equals also copes with a null value of a reference TId.
+                if (Equals(undefinedId, value))
                     return;
                 undefinedId = value;
                 NotifyPropertyChanged("UndefinedId");
@@ -150,9 +149,8 @@ namespace HierarchyConverter
             get { return rootId; }
             set
             {
-                // For a reference TId, this call throws while rootId is still null, for the same
-                // reason as UndefinedId.
-                if (rootId.Equals(value))
+                // The static Equals copes with null, as for UndefinedId.
+                if (Equals(rootId, value))
                     return;
                 rootId = value;
                 NotifyPropertyChanged("RootId");
@@ -181,6 +179,9 @@ namespace HierarchyConverter
                 throw new ArgumentNullException("GetIdFunction");
             if (getIdFunctionString.Equals(default(TId)))
                 throw new ArgumentException("getIdFunctionString cannot be default(TId)");
+            // The previous source is unhooked, so only the current one reports its changes.
+            if (originalItemsSource is INotifyCollectionChanged)
+                ((INotifyCollectionChanged)originalItemsSource).CollectionChanged -= itemsSource_CollectionChanged;
             // A typed enumerable is used directly; a non-generic one is wrapped with Cast, which
             // throws during enumeration if an element is not a TItem.
             originalItemsSource = value as IEnumerable<TItem>;
@@ -321,9 +322,8 @@ namespace HierarchyConverter
                 }
                 else
                 {
-                    // ElementAtOrDefault(-1) always returns default, so this condition rests on
-                    // the Parent and RootId checks.
-                    if (!Equals(newNode.ElementAtOrDefault(-1), item)
+                    // An item already in the collection is not added twice.
+                    if (!newNode.Contains(item)
                         && (!Equals(newNode.Parent, value) || newNode.RootId == null || !newNode.RootId.Equals(rootId)))
                         newNode.Add(item);
                     if (newNode.RootId != null && !newNode.RootId.Equals(rootId))
@@ -441,10 +441,10 @@ namespace HierarchyConverter
                             rootChildren.AddRange(args.NewItems.OfType<TItem>());
                             break;
                         case NotifyCollectionChangedAction.Reset:
-                            // Reset puts the whole source into the root level, not only the items
-                            // with a default parent id.
+                            // Reset refills the root level with only the source items whose
+                            // parent id is the default one.
                             rootChildren.Clear();
-                            rootChildren.AddRange(originalItemsSource);
+                            rootChildren.AddRange(originalItemsSource.Where(x => Equals(getParentId(x), default(TId))));
                             break;
                     }
                     if (args is INotifyCollectionChangedEventArgsExtended)
