@@ -44,8 +44,8 @@ namespace TreeViewSearch
             // Case-insensitive prefix match over the flat list, so folders at any depth count.
             var source = hierarchy.ItemsSource.Where(item => item.Name.ToLower().StartsWith(searchText));
             var matchedItemsCount = source.Count();
-            // Next has no upper bound. Past the last match the item is null and nothing is
-            // selected, yet the label still reads e.g. "Found 5, viewing 6th".
+            // Next stops at the last match, so Prev steps back from there at once.
+            skipCount = Math.Min(skipCount, Math.Max(matchedItemsCount - 1, 0));
             var item = source.Skip(skipCount).FirstOrDefault();
 
             searchResults.Text = String.Format("Found {0} mathces, viewing {1}th.", matchedItemsCount, skipCount + 1);
