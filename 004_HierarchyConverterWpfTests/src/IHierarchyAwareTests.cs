@@ -17,7 +17,7 @@ namespace HierarchyConverter.Wpf.Tests
             // 0 marks root items and -1 unassigned ones, matching the sample data.
             var converter = new ReverseHierarchyConverter<MyViewModel, int>(m => m.Id, m => m.ParentId, 0, -1);
 
-            var source = MyViewModel.Gernerate();
+            var source = MyViewModel.Generate();
             converter.ItemsSource = source;
             var item = source.First();
             

@@ -69,7 +69,7 @@ namespace HierarchyConverter.Wpf.Tests
         /// Items with ParentId 0 are roots and 9 and 10 use -1, the root and unassigned values the
         /// tests give the converter.
         /// </summary>
-        public static IList<MyViewModel> Gernerate()
+        public static IList<MyViewModel> Generate()
         {
             var r = new System.Collections.ObjectModel.ObservableCollection<MyViewModel>
                 {

@@ -18,7 +18,7 @@ namespace HierarchyConverter.Wpf.Tests
         [TestInitialize]
         public void CreateConverter()
         {
-            source = MyViewModel.Gernerate();
+            source = MyViewModel.Generate();
             converter = new ReverseHierarchyConverter<MyViewModel, int>(m => m.Id, m => m.ParentId, 0, -1);
             converter.ItemsSource = source;
         }
