@@ -75,7 +75,7 @@ namespace HierarchyConverter.Wpf.Sample.ViewModels
 
             for (int i = 10; i < 199; i++)
             {
-                viewModels[i].ParentId = (viewModels[generator.Next(i)] as FolderViewModel).Id;
+                viewModels[i].ParentId = viewModels[generator.Next(i)].Id;
             }
             return viewModels;
         }
@@ -91,11 +91,11 @@ namespace HierarchyConverter.Wpf.Sample.ViewModels
             {
                 SetProperty("IsInEditMode", ref isInEditMode, value);
                 // Called on every set, even when the value did not change.
-                OnIsinEditModeChanged(value);
+                OnIsInEditModeChanged(value);
             }
         }
 
-        private void OnIsinEditModeChanged(bool value)
+        private void OnIsInEditModeChanged(bool value)
         {
             if (!value)
             {
