@@ -63,10 +63,10 @@ namespace HierarchyConverter {
 		protected override void SetItem(int index, TItem item) {
 			// The replaced item is kept for the notification, which carries both old and new
 			// items.
-			TItem otherItem = this[index];
-			StopTrackingItem(otherItem);
+			TItem oldItem = this[index];
+			StopTrackingItem(oldItem);
 			base.SetItem(index, item);
-			BaseCollection.OnNodeCollectionSetItem(this, index, otherItem, item);
+			BaseCollection.OnNodeCollectionSetItem(this, index, oldItem, item);
 			StartTrackingItem(item);
 		}
 

@@ -36,7 +36,7 @@ namespace HierarchyConverter
         Func<TItem, TId> getOriginalParentId;
 
         // The selector used to get the parent id from an item.
-        Func<TItem, TId> GetParentId;
+        Func<TItem, TId> getParentId;
 
         // The setter used to set the parent id of an item.
         Action<TItem, TId> setParentId;
@@ -165,7 +165,7 @@ namespace HierarchyConverter
             // While a filter is active, parent ids are read through the filter, so items outside
             // the filtered set resolve to the unassigned collection without their parent id
             // property being touched.
-            GetParentId = filter == null ? getOriginalParentId : new Func<TItem, TId>(GetFilteredParentId);
+            getParentId = filter == null ? getOriginalParentId : GetFilteredParentId;
             filteredItems.Clear();
 
             if (filter == null)
@@ -270,8 +270,8 @@ namespace HierarchyConverter
             // the root parent id. Each step is a linear search of the source.
             while (current != null)
             {
-                TId parentId = GetParentId(current);
-                // Uses GetParentId, so while filtering, an item outside the filtered set reports
+                TId parentId = getParentId(current);
+                // Uses getParentId, so while filtering, an item outside the filtered set reports
                 // the unassigned id and yields no ancestors.
                 TItem parent = ItemsSource.FirstOrDefault(i => getId(i).Equals(parentId));
                 if (parent == null)
@@ -323,7 +323,7 @@ namespace HierarchyConverter
                 {
                     suspendUnassign = false;
                 }
-                EnsureNodeCollectionAndAdd(item, GetParentId(item));
+                EnsureNodeCollectionAndAdd(item, getParentId(item));
             }
 
             if (string.Equals(propertyName, IdPropertyName))
@@ -365,7 +365,7 @@ namespace HierarchyConverter
             IList<TItem> unassigned = UnassignedItems as IList<TItem>;
             // Clearing the unassigned collection is reported back with false, and its items are
             // not moved anywhere.
-            if ((object)nodeCollection == unassigned)
+            if (nodeCollection == unassigned)
             {
                 return false;
             }
@@ -531,8 +531,8 @@ namespace HierarchyConverter
             PropertyInfo idProperty = CheckSelectorAndRetrieveProperty(idSelector);
             PropertyInfo parentIdProperty = CheckSelectorAndRetrieveProperty(parentIdSelector);
             getId = idSelector.Compile();
-            GetParentId = parentIdSelector.Compile();
-            getOriginalParentId = GetParentId;
+            getParentId = parentIdSelector.Compile();
+            getOriginalParentId = getParentId;
             setParentId = GenerateSetMethod(parentIdProperty);
             ParentIdPropertyName = parentIdProperty.Name;
             IdPropertyName = idProperty.Name;
@@ -542,7 +542,7 @@ namespace HierarchyConverter
         {
             foreach (TItem item in originalItemsSource)
             {
-                TId parentId = GetParentId(item);
+                TId parentId = getParentId(item);
                 EnsureNodeCollectionAndAdd(item, parentId);
             }
         }
@@ -635,7 +635,7 @@ namespace HierarchyConverter
 
         private void OnItemsChangedItemRemove(TItem item)
         {
-            TId parentId = GetParentId(item);
+            TId parentId = getParentId(item);
             // While the source list drives the change, AssignItem and UnassignItem are suppressed
             // for this item, so its parent id is not written back.
             suspendChangesOnItem = item;
@@ -649,7 +649,7 @@ namespace HierarchyConverter
 
         private void OnItemsChangedItemAdd(TItem item)
         {
-            TId parentId = GetParentId(item);
+            TId parentId = getParentId(item);
             // The item is filed under the parent id it already has, so writing that id back to the
             // item is suppressed.
             suspendChangesOnItem = item;
