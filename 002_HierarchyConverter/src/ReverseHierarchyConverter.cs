@@ -202,7 +202,7 @@ namespace HierarchyConverter
             initCollections();
             //Return the root node collection
             var start = childrenById.FirstOrDefault(i => i.Value.Parent == null);
-            return (IEnumerable<TItem>)start.Value;
+            return start.Value;
         }
 
         /// <summary>
@@ -272,9 +272,9 @@ namespace HierarchyConverter
                 itemsWithThatParentId.RootId = grouping.Key;
                 // Marks the children's collections with the same RootId, so a later group that
                 // reaches them trips the cycle check above.
-                foreach (var innerGrouping in grouping)
+                foreach (var item in grouping)
                 {
-                    NodeCollection<TItem> itemsWithThatId = newChildIds[getId(innerGrouping)];
+                    NodeCollection<TItem> itemsWithThatId = newChildIds[getId(item)];
                     itemsWithThatId.RootId = grouping.Key;
                 }
             }
@@ -311,8 +311,7 @@ namespace HierarchyConverter
                 NodeCollection<TItem> newNode;
                 if (!childrenById.TryGetValue(value, out newNode))
                 {
-                    var collection = new NodeCollection<TItem>();
-                    newNode = collection;
+                    newNode = new NodeCollection<TItem>();
                     newNode.Parent = item;
                     newNode.Add(item);
                     newNode.RootId = rootId;
